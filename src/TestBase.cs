@@ -1,0 +1,20 @@
+namespace iTor11QALibrary
+{
+    using iTor11QALibrary;
+    using Keithley;
+
+using iTor11QALibrary.Control;
+
+
+    namespace Reliability
+    {
+
+        /// <summary>
+        /// Base for tests that run through a single RunTest call.
+        /// </summary>
+        public abstract class TestBase
+        {
+            public abstract void RunTest();
+        }
+    }
+}
