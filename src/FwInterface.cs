@@ -1313,7 +1313,7 @@ namespace iTor11QALibrary
         public void RmsSetServerInfo(UInt32 ip, UInt16 port)
         {
             byte[] data = new byte[7];
-            data[0] = (byte)TRmsParam.eRMSPARAM_SERVER_INFO;
+            data[0] = (byte)TRmsParam.ERmsParamServer;
             BitConverter.GetBytes(ip).CopyTo(data, 1);
             BitConverter.GetBytes(port).CopyTo(data, 5);
             ProtocolPacket p = new ProtocolPacket(TItorMessageOpCode.ERmsSetParam, data);
@@ -1323,7 +1323,7 @@ namespace iTor11QALibrary
         public void RmsSetApSsid(byte[] ssid, int length)
         {
             byte[] data = new byte[length + 2];
-            data[0] = (byte)TRmsParam.eRMSPARAM_AP_SSID;
+            data[0] = (byte)TRmsParam.ERmsParamSSID;
             Buffer.BlockCopy(ssid, 0, data, 1, length);
             data[length + 1] = 0;
             ProtocolPacket p = new ProtocolPacket(TItorMessageOpCode.ERmsSetParam, data);
@@ -1333,7 +1333,7 @@ namespace iTor11QALibrary
         public void RmsSetApPassword(byte[] password, int length)
         {
             byte[] data = new byte[length + 2];
-            data[0] = (byte)TRmsParam.eRMSPARAM_AP_PASSWORD;
+            data[0] = (byte)TRmsParam.ERmsParamPassword;
             Buffer.BlockCopy(password, 0, data, 1, length);
             data[length + 1] = 0;
             ProtocolPacket p = new ProtocolPacket(TItorMessageOpCode.ERmsSetParam, data);
@@ -1343,7 +1343,7 @@ namespace iTor11QALibrary
         public void RmsSetControlFlags(UInt32 controlFlags)
         {
             byte[] data = new byte[1 + 4];
-            data[0] = (byte)TRmsParam.eRMSPARAM_CONTROL_FLAG;
+            data[0] = (byte)TRmsParam.ERmsParamCflags;
             BitConverter.GetBytes(controlFlags).CopyTo(data, 1);
             ProtocolPacket p = new ProtocolPacket(TItorMessageOpCode.ERmsSetParam, data);
             SendDataToDevice(p.getPacketBinary());
@@ -1527,7 +1527,7 @@ namespace iTor11QALibrary
                 {
                     System.Web.Script.Serialization.JavaScriptSerializer _serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
                     dynamic machineJson = _serializer.Deserialize<object>(hwConfiguration);
-                    count = machineJson["objects"].GetLength(0);
+                    count = ((System.Collections.ICollection)machineJson["objects"]).Count;
                     if (result == ERROR_assignHwID.NO_ERROR)
                     {
                         foreach (var regionCodeObj in machineJson["countryCodes"])

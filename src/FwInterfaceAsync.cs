@@ -228,10 +228,10 @@ namespace iTor11QALibrary
        
         private void OnReport(HidReport report)
         {
-            // Received reports carry no report id: the opcode is Data[0]. EForceSyncOnInit
-            // reports, and reports that arrive after disconnection, return here before the next
-            // read is queued.
-            if ((report.Data[0] == (byte)TItorMessageOpCode.EForceSyncOnInit) || (!IsConnected()))
+            // Received reports carry no report id: the opcode is Data[0]. Reports whose first
+            // byte is 0x00, and reports that arrive after disconnection, return here before the
+            // next read is queued.
+            if ((report.Data[0] == 0x00) || (!IsConnected()))
             {
                 return;
             }
@@ -274,7 +274,7 @@ namespace iTor11QALibrary
             // report to keep receiving.
             if ((_device != null) && (IsConnected()))
             {
-                this._device.ReadReport(OnReport);
+                _device.ReadReport(OnReport);
             }
         }
         
@@ -379,22 +379,22 @@ namespace iTor11QALibrary
                     // leaves the response null.
                     switch ((TRmsParam)data[1])
                     {
-                        case TRmsParam.ERmsServerCfg:
+                        case TRmsParam.ERmsParamServer:
                             response = new RotimaticResponse(data, RotimaticCmdParseMaps.server);
                             break;
-                        case TRmsParam.ERmsFlags:
+                        case TRmsParam.ERmsParamCflags:
                             response = new RotimaticResponse(data, RotimaticCmdParseMaps.flag);
                             break;
-                        case TRmsParam.ERmsMAC:
+                        case TRmsParam.ERmsParamMAC:
                             response = new RotimaticResponse(data, RotimaticCmdParseMaps.mac);
                             break;
-                        case TRmsParam.ERmsRssi:
+                        case TRmsParam.ERmsParamRssi:
                             response = new RotimaticResponse(data, RotimaticCmdParseMaps.rssi);
                             break;
-                        case TRmsParam.ERmsFwVersion:
+                        case TRmsParam.ERmsParamFWVersion:
                             response = new RotimaticResponse(data, RotimaticCmdParseMaps.rmsfwversion);
                             break;
-                        case TRmsParam.ERmsAwsConnected:
+                        case TRmsParam.ERmsParamAWSConnect:
                             response = new RotimaticResponse(data, RotimaticCmdParseMaps.rmsawsconnect);
                             break;
 
@@ -460,7 +460,7 @@ namespace iTor11QALibrary
             // byte 3.
             TLogLevel logLevel = (TLogLevel)reportData[1];
             TLogDataType dataType = (TLogDataType)reportData[2];
-            if (dataType == TLogDataType.ELogDataTypeInt8)
+            if (dataType == TLogDataType.ELogDataTypeInt)
             {
                 int value = FwUtility.ConvertToInt(reportData, 3);
                 // Numeric log lines are prefixed with the raw level number, for example "2, 15".
@@ -1205,7 +1205,7 @@ namespace iTor11QALibrary
                 byte[] cmdArgs = BitConverter.GetBytes(numRotis);
                 byte[] paketToSend = new byte[(1) + cmdArgs.Length];
 
-                paketToSend[0] = (byte)TTestCase.EOneClickRoti;
+                paketToSend[0] = (byte)TItorMessageOpCode.EOneClickRoti;
                 cmdArgs.CopyTo(paketToSend, 1);
 
                 ProtocolPacket cmd = new ProtocolPacket(TItorMessageOpCode.EOneClickRoti, paketToSend);
@@ -1225,7 +1225,7 @@ namespace iTor11QALibrary
             byte[] cmdArgs = BitConverter.GetBytes(Convert.ToUInt16(aNumberOfRotis));
             byte[] paketToSend = new byte[(1) + cmdArgs.Length];
 
-            paketToSend[0] = (byte)TTestCase.EDryRun;
+            paketToSend[0] = (byte)TTestCase.EDryRunTest;
             cmdArgs.CopyTo(paketToSend, 1);
 
             ProtocolPacket cmd = new ProtocolPacket(TItorMessageOpCode.EExecuteSelfTest, paketToSend);
@@ -1236,7 +1236,7 @@ namespace iTor11QALibrary
             byte[] cmdArgs = BitConverter.GetBytes(Convert.ToUInt16(aNumberOfRotis));
             byte[] paketToSend = new byte[(1) + cmdArgs.Length];
 
-            paketToSend[0] = (byte)TTestCase.EWetRun;
+            paketToSend[0] = (byte)TTestCase.EWetRunTest;
             cmdArgs.CopyTo(paketToSend, 1);
 
             ProtocolPacket cmd = new ProtocolPacket(TItorMessageOpCode.EExecuteSelfTest, paketToSend);
@@ -1248,7 +1248,7 @@ namespace iTor11QALibrary
             byte[] cmdArgs = BitConverter.GetBytes(Convert.ToUInt16(aNumberOfFlMotorcycles));
             byte[] paketToSend = new byte[(1) + cmdArgs.Length];
 
-            paketToSend[0] = (byte)TTestCase.ERollerMotorSelfTest;
+            paketToSend[0] = (byte)TTestCase.EFlourMotorReliTest;
             cmdArgs.CopyTo(paketToSend, 1);
 
             ProtocolPacket cmd = new ProtocolPacket(TItorMessageOpCode.EExecuteSelfTest, paketToSend);
@@ -1259,7 +1259,7 @@ namespace iTor11QALibrary
             byte[] cmdArgs = BitConverter.GetBytes(Convert.ToUInt16(aNumberOfFlMotorcycles));
             byte[] paketToSend = new byte[(1) + cmdArgs.Length];
 
-            paketToSend[0] = (byte)TTestCase.E10MinKneadingTest;
+            paketToSend[0] = (byte)TTestCase.EKneadingCycleReliTest;
             cmdArgs.CopyTo(paketToSend, 1);
 
             ProtocolPacket cmd = new ProtocolPacket(TItorMessageOpCode.EExecuteSelfTest, paketToSend);
@@ -1282,7 +1282,7 @@ namespace iTor11QALibrary
             byte[] cmdArgs = BitConverter.GetBytes(Convert.ToUInt16(aNumberOfFlMotorcycles));
             byte[] paketToSend = new byte[(1) + cmdArgs.Length];
 
-            paketToSend[0] = (byte)TTestCase.ERollerRejectionDetection;
+            paketToSend[0] = (byte)TTestCase.EKrVtReliTest;
             cmdArgs.CopyTo(paketToSend, 1);
 
             ProtocolPacket cmd = new ProtocolPacket(TItorMessageOpCode.EExecuteSelfTest, paketToSend);
@@ -1295,7 +1295,7 @@ namespace iTor11QALibrary
             byte[] paketToSend = new byte[(1) + cmdArgs.Length];
 
 
-            paketToSend[0] = (byte)TTestCase.EPressMotorDrivingSelfTest;
+            paketToSend[0] = (byte)TTestCase.EVTMotorReliTest;
             cmdArgs.CopyTo(paketToSend, 1);
 
             ProtocolPacket cmd = new ProtocolPacket(TItorMessageOpCode.EExecuteSelfTest, paketToSend);
@@ -1306,7 +1306,7 @@ namespace iTor11QALibrary
             byte[] cmdArgs = BitConverter.GetBytes(Convert.ToUInt16(aNumberOfFlMotorcycles));
             byte[] paketToSend = new byte[(1) + cmdArgs.Length];
 
-            paketToSend[0] = (byte)TTestCase.EKneaderMotorSelfTest;
+            paketToSend[0] = (byte)TTestCase.EKneaderReliTest;
             cmdArgs.CopyTo(paketToSend, 1);
 
             ProtocolPacket cmd = new ProtocolPacket(TItorMessageOpCode.EExecuteSelfTest, paketToSend);
@@ -1403,7 +1403,7 @@ namespace iTor11QALibrary
             // NUL-terminated ASCII. Characters outside ASCII are sent as '?'.
             byte[] stringArray = Encoding.ASCII.GetBytes(aString + "\0");
             byte[] temp = new byte[1 + serialArray.Length + stringArray.Length];
-            temp[0] = (byte)EWriteSerialNumOp.EWriteFullName;
+            temp[0] = (byte)TSerialNumberActionType.EWriteSerialNumAndMfgName;
             serialArray.CopyTo(temp, 1);
             stringArray.CopyTo(temp, 1 + serialArray.Length);
             ProtocolPacket cmd = new ProtocolPacket(TItorMessageOpCode.EWriteSerialNumber, temp);
@@ -1416,7 +1416,7 @@ namespace iTor11QALibrary
             byte[] stringArray = Encoding.ASCII.GetBytes(aString + "\0");
             byte[] temp = new byte[1 + serialArray.Length + stringArray.Length];
             // Same layout as WriteSerialNumber, but the operation byte asks for the name only.
-            temp[0] = (byte)EWriteSerialNumOp.EWriteNameOnly;
+            temp[0] = (byte)TSerialNumberActionType.ERenameSelectedEntrySerialNum;
             serialArray.CopyTo(temp, 1);
             stringArray.CopyTo(temp, 1 + serialArray.Length);
             ProtocolPacket cmd = new ProtocolPacket(TItorMessageOpCode.EWriteSerialNumber, temp);
@@ -1543,7 +1543,7 @@ namespace iTor11QALibrary
                     var jsonContent = HardwareRevision;
                     // fill result
                     var obj1 = seriaobj.Deserialize<dynamic>(jsonContent);
-                    HwNumberOfObjects = obj1["objects"].GetLength(0);
+                    HwNumberOfObjects = ((System.Collections.ICollection)obj1["objects"]).Count;
                     // check validity of json data
                     if (error == ERROR_assignHwID.NO_ERROR)
                     {
@@ -1765,7 +1765,7 @@ namespace iTor11QALibrary
             // bytes. For example, port 8080 is sent as 0x90 0x1F.
             byte[] cmdArgs = new byte[1 + 4 + 2];
 
-            cmdArgs[0] = (byte)TRmsParam.ERmsServerCfg;
+            cmdArgs[0] = (byte)TRmsParam.ERmsParamServer;
             BitConverter.GetBytes(ip).CopyTo(cmdArgs, 1);
             BitConverter.GetBytes(port).CopyTo(cmdArgs, 5);
 
@@ -1779,7 +1779,7 @@ namespace iTor11QALibrary
             // not exceed ssid.Length.
             byte[] cmdArgs = new byte[1 + length + 1];
 
-            cmdArgs[0] = (byte)TRmsParam.ERmsAPId;
+            cmdArgs[0] = (byte)TRmsParam.ERmsParamSSID;
             Buffer.BlockCopy(ssid, 0, cmdArgs, 1, length);
             cmdArgs[length + 1] = 0;
 
@@ -1792,7 +1792,7 @@ namespace iTor11QALibrary
             // Same layout as the SSID: parameter id, length password bytes, NUL terminator.
             byte[] cmdArgs = new byte[1 + length + 1];
 
-            cmdArgs[0] = (byte)TRmsParam.ERmsAPPasswd;
+            cmdArgs[0] = (byte)TRmsParam.ERmsParamPassword;
             Buffer.BlockCopy(password, 0, cmdArgs, 1, length);
             cmdArgs[length + 1] = 0;
 
@@ -1804,7 +1804,7 @@ namespace iTor11QALibrary
         {
             // Layout: parameter id, then the flags as four little-endian bytes.
             byte[] cmdArgs = new byte[1 + 4];
-            cmdArgs[0] = (byte)TRmsParam.ERmsFlags;
+            cmdArgs[0] = (byte)TRmsParam.ERmsParamCflags;
             BitConverter.GetBytes(controlFlags).CopyTo(cmdArgs, 1);
             ProtocolPacket cmd = new ProtocolPacket(TItorMessageOpCode.ERmsSetParam, cmdArgs);
             SendDataToDevice(cmd.getPacketBinary());

@@ -226,6 +226,25 @@ namespace iTor11QALibrary
     }
 
     /// <summary>
+    /// The first byte of an EChangeDisplay command.
+    /// </summary>
+    public enum eViewAttributes
+    {
+        eVA_Notify,
+        eVA_Hide
+    }
+
+    /// <summary>
+    /// Byte positions in a notification's EChangeDisplay data: attribute, view, a spare byte and a
+    /// 4-byte timeout come first, then the 2-byte type, then the text.
+    /// </summary>
+    public enum eUIViewDataByteIndex
+    {
+        NOTIFY_TYPE = 7,
+        NOTIFY_TEXT_START = 9
+    }
+
+    /// <summary>
     /// FLOUR_RESERVED is pinned at 0. Flour entries are numbered from 1 in list order, so new
     /// flours go at the end.
     /// </summary>

@@ -3,8 +3,6 @@ namespace iTor11QALibrary
     using iTor11QALibrary;
     using Keithley;
 
-using iTor11QALibrary.Control;
-
 
     namespace Reliability
     {

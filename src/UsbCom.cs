@@ -640,6 +640,17 @@ namespace iTor11QALibrary
     }
 
     /// <summary>
+    /// Byte positions in a received measurement-dataset report: the packet index, the packet
+    /// count, then the measurement type, with the values after it.
+    /// </summary>
+    public enum TItorProtocolPacketIndexes
+    {
+        PACKETINDEX = 2,
+        PACKETCOUNT = 3,
+        TESTCASEID = 4
+    }
+
+    /// <summary>
     /// Implicit values from 0; any code that compares or stores these states as numbers depends on
     /// this order.
     /// </summary>
@@ -937,5 +948,14 @@ namespace iTor11QALibrary
         ERoastStage5,
         ERoastStage6,
         ERoastStage7
+    }
+
+    /// <summary>
+    /// The operation byte of an EWriteSerialNumber command.
+    /// </summary>
+    public enum TSerialNumberActionType
+    {
+        EWriteSerialNumAndMfgName,
+        ERenameSelectedEntrySerialNum
     }
 }
