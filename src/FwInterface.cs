@@ -151,8 +151,12 @@ namespace iTor11QALibrary
 
         public void Disconnect()
         {
-
-
+            if (_device != null)
+            {
+                _device.CloseDevice();
+                _device = null;
+            }
+            isHandshakeDone = false;
         }
 
         public void ConnectToRotimatic(HidLibrary.HidDevice aDevice)
@@ -496,6 +500,11 @@ namespace iTor11QALibrary
 
         public void GetSettingsHistory(UInt16 type, UInt16 key)
         {
+            byte[] data = new byte[4];
+            BitConverter.GetBytes(type).CopyTo(data, 0);
+            BitConverter.GetBytes(key).CopyTo(data, 2);
+            ProtocolPacket p = new ProtocolPacket(TItorMessageOpCode.EGetSettingsHistory, data);
+            SendDataToDevice(p.getPacketBinary());
         }
 
         public void GetAdaptiveHistory(byte Idx)
@@ -882,6 +891,7 @@ namespace iTor11QALibrary
         }
         public void SendButtonPress(int index)
         {
+            FrontPanelCtrl((FrontPanelBtn)index);
         }
 
         public void RunWaterOilPWM(ItorMotor aMotor, byte aOnOff)

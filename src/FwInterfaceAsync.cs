@@ -115,7 +115,12 @@ namespace iTor11QALibrary
 
         public void Disconnect()
         {
-
+            if (_device != null)
+            {
+                _device.CloseDevice();
+                _device = null;
+            }
+            isHandshakeDone = false;
         }
 
         /// <summary>
@@ -630,6 +635,12 @@ namespace iTor11QALibrary
         }
         public void GetSettingsHistory(ushort type, ushort key)
         {
+            // Layout: type, then key, each as two little-endian bytes.
+            byte[] cmdArgs = new byte[2 + 2];
+            BitConverter.GetBytes(type).CopyTo(cmdArgs, 0);
+            BitConverter.GetBytes(key).CopyTo(cmdArgs, 2);
+            ProtocolPacket cmd = new ProtocolPacket(TItorMessageOpCode.EGetSettingsHistory, cmdArgs);
+            SendDataToDevice(cmd.getPacketBinary());
         }
 
         public void GetAdaptiveHistory(ushort Idx)

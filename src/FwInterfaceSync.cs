@@ -723,11 +723,11 @@ namespace iTor11QALibrary
 
             if (motor == ItorMotor.ERollerMotor)
             {
-                return runCmdSync(moc, (byte)motor, 0x01);
+                return runCmdSync(moc, (byte)motor, (byte)0x01);
             }
             else
             {
-                return runCmdSync(moc, (byte)motor, 0x05);
+                return runCmdSync(moc, (byte)motor, (byte)0x05);
             }
         }
 
@@ -759,7 +759,7 @@ namespace iTor11QALibrary
         {
             TItorMessageOpCode moc = fwInfA.StopMotor(motor);
 
-            return runCmdSync(moc, (byte)motor, 0x05);
+            return runCmdSync(moc, (byte)motor, (byte)0x05);
         }
 
         public RotimaticResponse RequestTempInfo()
