@@ -201,8 +201,8 @@ namespace iTor11QALibrary
                     strainValueIndex = 0;
                 }
 
-                // Uses <=, so the count can reach 81, which is one more than the buffer holds.
-                if (strainValueCount <= ((int)conversionRate * Convert.ToInt32(ads1148rate)))
+                // The count stops at 80, the number of readings the buffer holds.
+                if (strainValueCount < ((int)conversionRate * Convert.ToInt32(ads1148rate)))
                 {
                     strainValueCount++;
                 }
@@ -532,7 +532,7 @@ namespace iTor11QALibrary
                                             
                     // Calculating the average strain that was captured between two 4Hz acquisitions.
                     averageStrain[calibrationDataPoint, index] = 0f;
-                    for (int i = 0; i < strainValueCount-1; i++)
+                    for (int i = 0; i < strainValueCount; i++)
                     {
                         averageStrain[calibrationDataPoint, index] += strainValues[i];
                     }

@@ -1,8 +1,9 @@
 // Stand-in for NationalInstruments.DAQmx and NationalInstruments.AnalogWaveform (an NI DAQ
 // device's driver), which no registry serves here. It holds only the members src/ calls, plus a
 // device side: DaqSystem.Local names the attached devices, sets each input's value by physical
-// channel ("Dev1/ai0") and reads back what a digital write left on its lines. Waveform reads
-// complete at once on another thread instead of after the real sample time.
+// channel ("Dev1/ai0") and reads back what a digital write left on its lines. A waveform read
+// takes the inputs' values when it is begun and completes at once on another thread, instead of
+// after the real sample time.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -295,9 +296,10 @@ namespace NationalInstruments.DAQmx
         public IAsyncResult BeginMemoryOptimizedReadWaveform(int samplesPerChannel, AsyncCallback callback, object state, AnalogWaveform<double>[] data)
         {
             WaveformReadResult result = new WaveformReadResult { AsyncState = state };
+            List<AIChannel> channels = task.AIChannels.channels;
+            double[] values = ReadSingleSample();
             ThreadPool.QueueUserWorkItem(_ =>
             {
-                List<AIChannel> channels = task.AIChannels.channels;
                 AnalogWaveform<double>[] waveforms = (data != null && data.Length == channels.Count) ? data : new AnalogWaveform<double>[channels.Count];
                 for (int i = 0; i < channels.Count; i++)
                 {
@@ -305,10 +307,9 @@ namespace NationalInstruments.DAQmx
                     {
                         waveforms[i] = new AnalogWaveform<double>(samplesPerChannel);
                     }
-                    double value = DaqSystem.Local.ReadInput(channels[i].PhysicalName);
                     for (int s = 0; s < samplesPerChannel; s++)
                     {
-                        waveforms[i].Samples.values[s] = value;
+                        waveforms[i].Samples.values[s] = values[i];
                     }
                 }
                 result.Data = waveforms;
