@@ -225,7 +225,8 @@ namespace iTor11QALibrary
         
         public void StopReliabilityTest()
         {
-
+            this.fwInf.StopTest(selectedTestCase);
+            MarkTestCaseCompleted();
         }
 
         string fileName=null;
@@ -333,10 +334,10 @@ namespace iTor11QALibrary
             if (externalThermocoupleData != null)
             {
                 measurementXmlLine.AppendLine("<TemperatureMeasurements type='External Thermocouple measurements'>");
-                // When both tables are present, the external table's notification flag replaces
-                // the internal one. An abort from internal temperatures alone is then lost if the
-                // external readings are within limits.
-                measurementXmlLine.Append(getXmlDataFromTemperatureDataTable(externalThermocoupleData, out casePass, out notificationFlag));
+                // When both tables are present, the higher of their notification flags stands.
+                int externalNotificationFlag;
+                measurementXmlLine.Append(getXmlDataFromTemperatureDataTable(externalThermocoupleData, out casePass, out externalNotificationFlag));
+                notificationFlag = Math.Max(notificationFlag, externalNotificationFlag);
                 measurementXmlLine.AppendLine("</TemperatureMeasurements>");
             }
 
@@ -417,11 +418,10 @@ namespace iTor11QALibrary
                 if (actMax > 600)
                     actMax = -1;
 
-                // A later row that is only above its notify limit sets the flag back to 1, so an
-                // earlier abort flag of 2 can be lost.
+                // A row only above its notify limit leaves an earlier abort flag of 2 standing.
                 if ((actMin > notifyTemp) || (actMax > notifyTemp))
                 {
-                    notificationFlag = 1;  // notify by email
+                    notificationFlag = Math.Max(notificationFlag, 1);  // notify by email
                     thisCaseResult = false;
                 }
 

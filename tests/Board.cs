@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -57,6 +58,12 @@ namespace iTor11QALibrary.Tests
             {
                 throw new TimeoutException();
             }
+        }
+
+        /// <summary>Waits until a list that other threads add to under its lock holds count items.</summary>
+        public static void WaitForCount(ICollection list, int count)
+        {
+            WaitFor(() => { lock (list) return list.Count == count; });
         }
 
         public void Dispose()

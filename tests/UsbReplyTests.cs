@@ -32,7 +32,7 @@ namespace iTor11QALibrary.Tests
 
                 board.Device.SendInputReport(temperatures);
                 board.Device.SendInputReport(Board.Reply(TItorMessageOpCode.EmotorMove, 4, 5, 2));
-                Board.WaitFor(() => responses.Count == 3);
+                Board.WaitForCount(responses, 3);
 
                 Assert.Null(responses[0]);  // the handshake reply
                 Assert.Equal(181.5f, responses[1].getFloatValue(NKey.ETempPressTop));
@@ -56,7 +56,7 @@ namespace iTor11QALibrary.Tests
                 board.Device.SendInputReport(Board.Reply(TItorMessageOpCode.ELogCommand, 2, (byte)TLogDataType.ELogDataTypeInt, 0, 0, 0, 15));
                 board.Device.SendInputReport(floatLog);
                 board.Device.SendInputReport(Board.Reply(TItorMessageOpCode.ELogCommand, 0, (byte)TLogDataType.ELogDataTypeStr, (byte)'h', (byte)'i', 0, (byte)'x'));
-                Board.WaitFor(() => logs.Count == 3);
+                Board.WaitForCount(logs, 3);
 
                 Assert.Equal(new[] { "ELogLevelWarning: 2, 15", "ELogLevelDebug: 1, 2.5", "ELogLevelInfo: hi" }, logs);
                 Assert.Single(responses);  // only the handshake reply
@@ -73,7 +73,7 @@ namespace iTor11QALibrary.Tests
                 fw.DataReceivedRaw += d => { lock (raw) raw.Add(d); };
 
                 board.Device.SendInputReport(Board.Reply(TItorMessageOpCode.EmotorMove, 4, 5, 2));
-                Board.WaitFor(() => raw.Count == 1);
+                Board.WaitForCount(raw, 1);
 
                 Assert.Equal(new byte[] { (byte)TItorMessageOpCode.EmotorMove, 4, 5, 2 }, new[] { raw[0][0], raw[0][1], raw[0][2], raw[0][3] });
                 Assert.Single(responses);
@@ -112,8 +112,8 @@ namespace iTor11QALibrary.Tests
                 FwInterfaceAsync fw = Connect(board);
                 List<DataTable> tables = new List<DataTable>();
 
-                fw.RequestExpectedMeasurementDataset(TTestCase.EVTMotorReliTest, (testCase, table) => tables.Add(table));
-                Board.WaitFor(() => tables.Count == 1);
+                fw.RequestExpectedMeasurementDataset(TTestCase.EVTMotorReliTest, (testCase, table) => { lock (tables) tables.Add(table); });
+                Board.WaitForCount(tables, 1);
 
                 AssertDataset(tables[0]);
                 Assert.Single(responses);
@@ -132,8 +132,8 @@ namespace iTor11QALibrary.Tests
                 Board.WaitFor(fw.IsHandshakeDone);
                 List<DataTable> tables = new List<DataTable>();
 
-                fw.RequestExpectedMeasurementDataset(TTestCase.EVTMotorReliTest, (testCase, table) => tables.Add(table));
-                Board.WaitFor(() => tables.Count == 1);
+                fw.RequestExpectedMeasurementDataset(TTestCase.EVTMotorReliTest, (testCase, table) => { lock (tables) tables.Add(table); });
+                Board.WaitForCount(tables, 1);
 
                 AssertDataset(tables[0]);
             }
