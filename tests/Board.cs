@@ -60,6 +60,23 @@ namespace iTor11QALibrary.Tests
             }
         }
 
+        /// <summary>Connects the interface to this board and waits for the handshake.</summary>
+        public FwInterfaceAsync Connect(FwInterfaceAsync fw)
+        {
+            fw.ConnectToRotimatic(Device);
+            fw.InitiateHandshake(7);
+            WaitFor(fw.IsHandshakeDone);
+            return fw;
+        }
+
+        public FwInterface Connect(FwInterface fw)
+        {
+            fw.ConnectToRotimatic(Device);
+            fw.InitiateHandshake(7);
+            WaitFor(fw.IsHandshakeDone);
+            return fw;
+        }
+
         /// <summary>Waits until a list that other threads add to under its lock holds count items.</summary>
         public static void WaitForCount(ICollection list, int count)
         {

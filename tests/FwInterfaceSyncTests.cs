@@ -135,10 +135,7 @@ namespace iTor11QALibrary.Tests
             File.WriteAllText(permissions, "{\"content\":" + content + ",\"hash\":\"" + hash.Hash + "\"}");
             try
             {
-                FwInterfaceAsync fw = new FwInterfaceAsync();
-                fw.ConnectToRotimatic(board.Device);
-                fw.InitiateHandshake(7);
-                Board.WaitFor(fw.IsHandshakeDone);
+                FwInterfaceAsync fw = board.Connect(new FwInterfaceAsync());
 
                 Assert.Equal(TItorMessageOpCode.ESetRevInfo, fw.assignMachineHwID("ZM21234US00X1"));
                 Assert.Null(board.LastFrame(TItorMessageOpCode.ESetRevInfo));

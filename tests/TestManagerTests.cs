@@ -29,9 +29,7 @@ namespace iTor11QALibrary.Tests
         {
             // The log starts from the style sheet shipped beside the library.
             Directory.SetCurrentDirectory(Path.GetDirectoryName(new Uri(typeof(TestManager).Assembly.CodeBase).LocalPath));
-            fw.ConnectToRotimatic(board.Device);
-            fw.InitiateHandshake(7);
-            Board.WaitFor(fw.IsHandshakeDone);
+            board.Connect(fw);
             manager = new TestManager(fw);
             lock (sms.Messages) sms.Messages.Clear();
         }

@@ -12,21 +12,12 @@ namespace iTor11QALibrary.Tests
             Assert.Equal(start, frame.Skip(1).Take(start.Length).ToArray());
         }
 
-        static FwInterfaceAsync Connect(Board board)
-        {
-            FwInterfaceAsync fw = new FwInterfaceAsync();
-            fw.ConnectToRotimatic(board.Device);
-            fw.InitiateHandshake(7);
-            Board.WaitFor(fw.IsHandshakeDone);
-            return fw;
-        }
-
         [Fact]
         public void EachCommandLaysOutItsArguments()
         {
             using (Board board = new Board())
             {
-                FwInterfaceAsync fw = Connect(board);
+                FwInterfaceAsync fw = board.Connect(new FwInterfaceAsync());
 
                 fw.MoveMotor(ItorMotor.EVTMotor, TMotorDirection.ETowardsEnd);
                 AssertFrame(board.Written.Last(), (byte)TItorMessageOpCode.EmotorMove, 4, 1, 0);
@@ -44,7 +35,7 @@ namespace iTor11QALibrary.Tests
         {
             using (Board board = new Board())
             {
-                FwInterfaceAsync fw = Connect(board);
+                FwInterfaceAsync fw = board.Connect(new FwInterfaceAsync());
 
                 fw.BeginWaterDispenseCycle(1500);
                 AssertFrame(board.Written.Last(), (byte)TItorMessageOpCode.ECycleWaterDispense, 0xDC, 0x05, 0, 0, 0xFF);
@@ -58,7 +49,7 @@ namespace iTor11QALibrary.Tests
         {
             using (Board board = new Board())
             {
-                FwInterfaceAsync fw = Connect(board);
+                FwInterfaceAsync fw = board.Connect(new FwInterfaceAsync());
 
                 fw.WriteSerialNumber(12345, "ZM1");
                 AssertFrame(board.Written.Last(), (byte)TItorMessageOpCode.EWriteSerialNumber,
@@ -74,7 +65,7 @@ namespace iTor11QALibrary.Tests
         {
             using (Board board = new Board())
             {
-                FwInterfaceAsync fw = Connect(board);
+                FwInterfaceAsync fw = board.Connect(new FwInterfaceAsync());
 
                 fw.DoFlMotorTest(5);
                 AssertFrame(board.Written.Last(), (byte)TItorMessageOpCode.EExecuteSelfTest, (byte)TTestCase.EFlourMotorReliTest, 5, 0);
@@ -90,10 +81,7 @@ namespace iTor11QALibrary.Tests
         {
             using (Board board = new Board())
             {
-                FwInterface fw = new FwInterface();
-                fw.ConnectToRotimatic(board.Device);
-                fw.InitiateHandshake(7);
-                Board.WaitFor(fw.IsHandshakeDone);
+                FwInterface fw = board.Connect(new FwInterface());
 
                 fw.SendButtonPress((int)FrontPanelBtn.EBtnStartStop);
                 AssertFrame(board.Written.Last(), (byte)TItorMessageOpCode.EFrontPanelCtrl, (byte)FrontPanelBtn.EBtnStartStop);

@@ -63,9 +63,7 @@ namespace iTor11QALibrary.Tests
                 FwInterface fw = new FwInterface();
                 bool removed = false;
                 fw.DeviceRemoved += () => removed = true;
-                fw.ConnectToRotimatic(board.Device);
-                fw.InitiateHandshake(7);
-                Board.WaitFor(fw.IsHandshakeDone);
+                board.Connect(fw);
 
                 fw.Disconnect();
 
@@ -73,9 +71,7 @@ namespace iTor11QALibrary.Tests
                 Assert.False(fw.IsHandshakeDone());
                 Assert.False(board.Device.IsOpen);
 
-                fw.ConnectToRotimatic(board.Device);
-                fw.InitiateHandshake(7);
-                Board.WaitFor(fw.IsHandshakeDone);
+                board.Connect(fw);
                 board.Device.Detach();
 
                 Assert.True(removed);

@@ -14,10 +14,7 @@ namespace iTor11QALibrary.Tests
             FwInterfaceAsync fw = new FwInterfaceAsync();
             fw.DataReceived += r => { lock (responses) responses.Add(r); };
             fw.LogReceived += (level, text) => { lock (logs) logs.Add(level + ": " + text); };
-            fw.ConnectToRotimatic(board.Device);
-            fw.InitiateHandshake(7);
-            Board.WaitFor(fw.IsHandshakeDone);
-            return fw;
+            return board.Connect(fw);
         }
 
         [Fact]
@@ -126,10 +123,7 @@ namespace iTor11QALibrary.Tests
             using (Board board = new Board())
             {
                 board.Answer = AnswerDataset(board.Answer);
-                FwInterface fw = new FwInterface();
-                fw.ConnectToRotimatic(board.Device);
-                fw.InitiateHandshake(7);
-                Board.WaitFor(fw.IsHandshakeDone);
+                FwInterface fw = board.Connect(new FwInterface());
                 List<DataTable> tables = new List<DataTable>();
 
                 fw.RequestExpectedMeasurementDataset(TTestCase.EVTMotorReliTest, (testCase, table) => { lock (tables) tables.Add(table); });
