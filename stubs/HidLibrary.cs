@@ -45,6 +45,7 @@ namespace HidLibrary
         private readonly object sync = new object();
         private readonly Queue<byte[]> inputReports = new Queue<byte[]>();
         private ReadReportCallback pendingRead;
+        private int reportsInHand;
         private bool isOpen;
 
         public event InsertedEventHandler Inserted;
@@ -133,10 +134,12 @@ namespace HidLibrary
         }
 
         /// <summary>
-        /// Device side: unplugs the device; a pending read is dropped.
+        /// Device side: unplugs the device once the report in hand is handled; a pending read is
+        /// dropped.
         /// </summary>
         public void Detach()
         {
+            SpinWait.SpinUntil(() => reportsInHand == 0, 2000);
             lock (HidDevices.Attached)
             {
                 HidDevices.Attached.Remove(this);
@@ -176,9 +179,20 @@ namespace HidLibrary
             }
         }
 
-        private static void Deliver(ReadReportCallback callback, byte[] report)
+        private void Deliver(ReadReportCallback callback, byte[] report)
         {
-            ThreadPool.QueueUserWorkItem(_ => callback(new HidReport(report)));
+            Interlocked.Increment(ref reportsInHand);
+            ThreadPool.QueueUserWorkItem(_ =>
+            {
+                try
+                {
+                    callback(new HidReport(report));
+                }
+                finally
+                {
+                    Interlocked.Decrement(ref reportsInHand);
+                }
+            });
         }
     }
 }
