@@ -296,12 +296,11 @@ namespace NationalInstruments.DAQmx
         public IAsyncResult BeginMemoryOptimizedReadWaveform(int samplesPerChannel, AsyncCallback callback, object state, AnalogWaveform<double>[] data)
         {
             WaveformReadResult result = new WaveformReadResult { AsyncState = state };
-            List<AIChannel> channels = task.AIChannels.channels;
             double[] values = ReadSingleSample();
             ThreadPool.QueueUserWorkItem(_ =>
             {
-                AnalogWaveform<double>[] waveforms = (data != null && data.Length == channels.Count) ? data : new AnalogWaveform<double>[channels.Count];
-                for (int i = 0; i < channels.Count; i++)
+                AnalogWaveform<double>[] waveforms = (data != null && data.Length == values.Length) ? data : new AnalogWaveform<double>[values.Length];
+                for (int i = 0; i < values.Length; i++)
                 {
                     if (waveforms[i] == null || waveforms[i].SampleCount != samplesPerChannel)
                     {
