@@ -8,15 +8,12 @@ namespace iTor11QALibrary.Tests
 {
     public class FwInterfaceSyncTests : IDisposable
     {
-        readonly string oldDirectory = Directory.GetCurrentDirectory();
-        readonly string directory = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        readonly WorkingDirectory directory = new WorkingDirectory();
         readonly Board board = new Board();
         readonly FwInterfaceSync sync = new FwInterfaceSync();
 
         public FwInterfaceSyncTests()
         {
-            Directory.CreateDirectory(directory);
-            Directory.SetCurrentDirectory(directory);
             File.WriteAllText("version.txt", "2.3.17");
             board.Answer = frame =>
             {
@@ -42,7 +39,7 @@ namespace iTor11QALibrary.Tests
         public void Dispose()
         {
             board.Dispose();
-            Directory.SetCurrentDirectory(oldDirectory);
+            directory.Dispose();
         }
 
         [Fact]

@@ -6,19 +6,11 @@ namespace iTor11QALibrary.Tests
 {
     public class SettingsHelperTests : IDisposable
     {
-        readonly string oldDirectory = Directory.GetCurrentDirectory();
-        readonly string directory = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-
-        public SettingsHelperTests()
-        {
-            Directory.CreateDirectory(directory);
-            Directory.SetCurrentDirectory(directory);
-        }
+        readonly WorkingDirectory directory = new WorkingDirectory();
 
         public void Dispose()
         {
-            Directory.SetCurrentDirectory(oldDirectory);
-            Directory.Delete(directory, true);
+            directory.Dispose();
         }
 
         [Fact]

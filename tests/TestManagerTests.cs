@@ -20,15 +20,14 @@ namespace iTor11QALibrary.Tests
             return service;
         }
 
-        readonly string oldDirectory = Directory.GetCurrentDirectory();
+        // The log starts from the style sheet shipped beside the library.
+        readonly WorkingDirectory directory = new WorkingDirectory(Path.GetDirectoryName(new Uri(typeof(TestManager).Assembly.CodeBase).LocalPath));
         readonly Board board = new Board();
         readonly FwInterface fw = new FwInterface();
         readonly TestManager manager;
 
         public TestManagerTests()
         {
-            // The log starts from the style sheet shipped beside the library.
-            Directory.SetCurrentDirectory(Path.GetDirectoryName(new Uri(typeof(TestManager).Assembly.CodeBase).LocalPath));
             board.Connect(fw);
             manager = new TestManager(fw);
             lock (sms.Messages) sms.Messages.Clear();
@@ -42,7 +41,7 @@ namespace iTor11QALibrary.Tests
             {
                 File.Delete(log);
             }
-            Directory.SetCurrentDirectory(oldDirectory);
+            directory.Dispose();
         }
 
         byte[] LastTestFrame()
