@@ -2,8 +2,8 @@
 // device's driver), which no registry serves here. It holds only the members src/ calls, plus a
 // device side: DaqSystem.Local names the attached devices, sets each input's value by physical
 // channel ("Dev1/ai0") and reads back what a digital write left on its lines. A waveform read
-// takes the inputs' values when it is begun and completes at once on another thread, instead of
-// after the real sample time.
+// finishes on another thread after samplesPerChannel / rate seconds of the task's sample clock,
+// and takes the inputs' values when it finishes; SampleClockSpeedUp runs that clock faster.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -78,6 +78,9 @@ namespace NationalInstruments.DAQmx
         private readonly Dictionary<string, uint> outputs = new Dictionary<string, uint>(StringComparer.OrdinalIgnoreCase);
 
         public static DaqSystem Local { get { return local; } }
+
+        /// <summary>Device side: how many times faster than real time sample clocks run (1 by default).</summary>
+        public double SampleClockSpeedUp { get; set; } = 1;
 
         public string[] Devices
         {
@@ -200,8 +203,11 @@ namespace NationalInstruments.DAQmx
 
     public class Timing
     {
+        internal double rate;
+
         public void ConfigureSampleClock(string signalSource, double rate, SampleClockActiveEdge activeEdge, SampleQuantityMode sampleMode)
         {
+            this.rate = rate;
         }
     }
 
@@ -296,9 +302,11 @@ namespace NationalInstruments.DAQmx
         public IAsyncResult BeginMemoryOptimizedReadWaveform(int samplesPerChannel, AsyncCallback callback, object state, AnalogWaveform<double>[] data)
         {
             WaveformReadResult result = new WaveformReadResult { AsyncState = state };
-            double[] values = ReadSingleSample();
+            double seconds = task.Timing.rate > 0 ? samplesPerChannel / task.Timing.rate / DaqSystem.Local.SampleClockSpeedUp : 0;
             ThreadPool.QueueUserWorkItem(_ =>
             {
+                Thread.Sleep(TimeSpan.FromSeconds(seconds));
+                double[] values = ReadSingleSample();
                 AnalogWaveform<double>[] waveforms = (data != null && data.Length == values.Length) ? data : new AnalogWaveform<double>[values.Length];
                 for (int i = 0; i < values.Length; i++)
                 {

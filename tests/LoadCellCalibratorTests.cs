@@ -25,14 +25,15 @@ namespace iTor11QALibrary.Tests
                 posted.Add(() => d(state));
             }
 
-            public void RunOne()
+            /// <summary>Waits for the next read to end and gives its callback, to be run.</summary>
+            public Action Next()
             {
                 Action next;
                 if (!posted.TryTake(out next, 5000))
                 {
                     throw new TimeoutException();
                 }
-                next();
+                return next;
             }
         }
 
@@ -42,11 +43,13 @@ namespace iTor11QALibrary.Tests
         public LoadCellCalibratorTests()
         {
             SynchronizationContext.SetSynchronizationContext(context);
+            DaqSystem.Local.SampleClockSpeedUp = 400;   // a 4 s read takes 10 ms
         }
 
         public void Dispose()
         {
             SynchronizationContext.SetSynchronizationContext(oldContext);
+            DaqSystem.Local.SampleClockSpeedUp = 1;
             Keithley2200Class.DetachInstrument(Supply);
             DaqSystem.Local.DetachDevice("cDAQ1Mod1");
         }
@@ -75,15 +78,17 @@ namespace iTor11QALibrary.Tests
             Assert.Equal(LoadCellCalibrator.TCalibrationErrors.eNoError, calibrator.startCalibrationIntegrityCheck());
             Assert.True(kneaderRunning);
             // Point 0 takes one read, the other eleven two each. The strain read in each window is
-            // twice the force of that window's read.
+            // twice the force of that window's read. A read takes the force when it ends, and the
+            // next read begins in the callback.
             for (int read = 0; read < 23; read++)
             {
                 for (int i = 0; i < 10 + read; i++)
                 {
                     calibrator.addNewStrainValue(2 * Force(read));
                 }
+                Action callback = context.Next();
                 DaqSystem.Local.SetInputValue(ForceInput, Force(read + 1));
-                context.RunOne();
+                callback();
             }
 
             Assert.NotNull(data);
@@ -120,7 +125,7 @@ namespace iTor11QALibrary.Tests
                 {
                     calibrator.addNewStrainValue(0.5f);
                 }
-                context.RunOne();
+                context.Next()();
             }
 
             Assert.Equal(0.5f, strains[0, 0]);
