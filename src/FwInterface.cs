@@ -181,6 +181,7 @@ namespace iTor11QALibrary
             catch (Exception e)
             {
                 Console.WriteLine("FwInterface::ConnectToRotimatic() " + e.Message);
+                Disconnect();
             }
         }
 
@@ -222,9 +223,9 @@ namespace iTor11QALibrary
                 DeviceAttached = null;
                 DataReceived = null;
                 DataSent = null;
-                _device = null;
-                isHandshakeDone = false;
             }
+            _device = null;
+            isHandshakeDone = false;
         }
 
         private void _device_Inserted()
@@ -295,12 +296,15 @@ namespace iTor11QALibrary
         {
             if (this.commInterface == CommInterfaceFamily.USB)
             {
-                if (report.Data[0] == 0x00 || !IsConnected())
+                if (!IsConnected())
                 {
                     return;
                 }
 
-                byteDataReceived(report.Data);
+                if (report.Data[0] != 0x00)
+                {
+                    byteDataReceived(report.Data);
+                }
 
                 if (_device != null && IsConnected())
                 {
@@ -1370,7 +1374,10 @@ namespace iTor11QALibrary
 
         public void SetCommInterface(CommInterfaceFamily commInterface)
         {
-            DoClearQAConsole();
+            if (DoClearQAConsole != null)
+            {
+                DoClearQAConsole();
+            }
             this.commInterface = commInterface;
             Console.WriteLine("SetCommInterface(): " + commInterface.ToString());
         }
@@ -1402,7 +1409,6 @@ namespace iTor11QALibrary
                     } catch  (Exception err){
                         Console.WriteLine("FwInterface::OnMqttDataReceived() " + err.Message);
                         Console.WriteLine("FwInterface::OnMqttDataReceived() error data: " + BitConverter.ToString(data, 0, length));
-                        System.Environment.Exit(-1);
                     }
                     break;
                 case (byte)ProtocalDataType.JSON:
@@ -1443,7 +1449,8 @@ namespace iTor11QALibrary
             _txBuffer[2] = 64; // this data length(64)
             _txBuffer[3] = 0x00;
             Buffer.BlockCopy(data, 1, _txBuffer, 4, 64);
-            MqttStartSending(_txBuffer, 4 + 64);
+            // A copy goes out, because a form sends it later and the next packet reuses _txBuffer.
+            MqttStartSending((byte[])_txBuffer.Clone(), 4 + 64);
 
             return 0;
         }
@@ -1549,6 +1556,10 @@ namespace iTor11QALibrary
                                     result = ERROR_assignHwID.INVALID_REGIONCODE;
                                 }
                             }
+                        }
+                        if (region_id == -1)
+                        {
+                            result = ERROR_assignHwID.INVALID_REGIONCODE;
                         }
                     } 
                

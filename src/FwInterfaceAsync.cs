@@ -167,14 +167,14 @@ namespace iTor11QALibrary
                 {
                     DeviceRemoved();
                 }
-                // Clean-up happens only when a DeviceRemoved handler is subscribed. DataReceived
-                // and LogReceived subscriptions are kept.
+                // These handlers are cleared only when a DeviceRemoved handler is subscribed.
+                // DataReceived and LogReceived subscriptions are kept.
                 DeviceAttached = null;
                 DataReceivedRaw = null;
                 DataSent = null;
-                _device = null;
-                isHandshakeDone = false;
             }
+            _device = null;
+            isHandshakeDone = false;
         }
         private void _device_Inserted()
         {
@@ -233,10 +233,9 @@ namespace iTor11QALibrary
        
         private void OnReport(HidReport report)
         {
-            // Received reports carry no report id: the opcode is Data[0]. Reports whose first
-            // byte is 0x00, and reports that arrive after disconnection, return here before the
-            // next read is queued.
-            if ((report.Data[0] == 0x00) || (!IsConnected()))
+            // Received reports carry no report id: the opcode is Data[0]. Reports that arrive
+            // after disconnection return here before the next read is queued.
+            if (!IsConnected())
             {
                 return;
             }
@@ -249,8 +248,12 @@ namespace iTor11QALibrary
             }
             // Only one consumer gets each report. A pending expected-dataset request takes
             // priority, then the raw listener, then the parsed listener. Subscribing to
-            // DataReceivedRaw therefore stops DataReceived and LogReceived from firing.
-            if (dataReportReadyCallback != null && (byte)TItorMessageOpCode.EReadExpectedMeasurementDataset == report.Data[0])
+            // DataReceivedRaw therefore stops DataReceived and LogReceived from firing. A report
+            // whose first byte is 0x00 goes to none of them.
+            if (report.Data[0] == 0x00)
+            {
+            }
+            else if (dataReportReadyCallback != null && (byte)TItorMessageOpCode.EReadExpectedMeasurementDataset == report.Data[0])
             {
                 // Process data read from target for expected measurement dataset request command
                 doProcessExpectedResultData(report.Data);
@@ -277,9 +280,10 @@ namespace iTor11QALibrary
 
             // HidLibrary's ReadReport reads only once, so the read is queued again after each
             // report to keep receiving.
-            if ((_device != null) && (IsConnected()))
+            HidDevice device = _device;
+            if ((device != null) && (device.IsConnected))
             {
-                _device.ReadReport(OnReport);
+                device.ReadReport(OnReport);
             }
         }
         
@@ -510,6 +514,10 @@ namespace iTor11QALibrary
                 logString += formatString;
             }
 
+            if (LogReceived == null)
+            {
+                return;
+            }
             if (uiForm != null)
             {
                 if (uiForm.IsHandleCreated)
@@ -1558,8 +1566,8 @@ namespace iTor11QALibrary
                     // check validity of json data
                     if (error == ERROR_assignHwID.NO_ERROR)
                     {
-                        // If no country code matches the region, locale stays -1. Cast to byte
-                        // below, that becomes 255.
+                        // If no country code matches the region, locale stays -1 and the
+                        // region is rejected.
                         foreach (var item in obj1["countryCodes"])
                         { //COUNTRY_CODE
 
@@ -1572,6 +1580,10 @@ namespace iTor11QALibrary
                                 }
                             }
 
+                        }
+                        if (locale == -1)
+                        {
+                            error = ERROR_assignHwID.INVALID_REGIONCODE;
                         }
                     }
 

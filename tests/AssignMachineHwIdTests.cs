@@ -55,6 +55,7 @@ namespace iTor11QALibrary.Tests
             Assert.Equal(FwInterface.ERROR_assignHwID.INVALID_HWCONFIGFILE, Assign("ZM41234US00X1", Configuration));   // no such configuration
             Assert.Equal(FwInterface.ERROR_assignHwID.INVALID_HWCONFIGFILE, Assign("ZM21234US00X1", "{ not json"));
             Assert.Equal(FwInterface.ERROR_assignHwID.INVALID_MACHINECFGID, Assign("ZMA1234US00X1", Configuration));
+            Assert.Equal(FwInterface.ERROR_assignHwID.INVALID_REGIONCODE, Assign("ZM21234DE00X1", Configuration.Replace("\"PRESS\"", "\"7\"")));
             Assert.Empty(sent);
         }
     }

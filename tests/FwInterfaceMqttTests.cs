@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 
 namespace iTor11QALibrary.Tests
@@ -12,7 +13,6 @@ namespace iTor11QALibrary.Tests
 
         public FwInterfaceMqttTests()
         {
-            fw.DoClearQAConsole += () => { };
             fw.SetCommInterface(FwInterface.CommInterfaceFamily.RMSMQTT);
             fw.MqttSendData += (data, length) => sent.Add(data.Take(length).ToArray());
         }
@@ -31,6 +31,25 @@ namespace iTor11QALibrary.Tests
         }
 
         [Fact]
+        public void FramesQueuedToTheFormKeepTheirOwnContent()
+        {
+            using (Form form = new Form())
+            {
+                IntPtr handle = form.Handle;   // creates the window that BeginInvoke posts to
+                FwInterface formFw = new FwInterface(form);
+                formFw.SetCommInterface(FwInterface.CommInterfaceFamily.RMSMQTT);
+                formFw.SetHandShakeDone(true);
+                formFw.MqttSendData += (data, length) => sent.Add(data.Take(length).ToArray());
+
+                formFw.StopKneader();
+                formFw.MoveMotor(ItorMotor.EVTMotor, TMotorDirection.ETowardsEnd);
+                Application.DoEvents();
+
+                Assert.Equal(new[] { (byte)TItorMessageOpCode.EKneaderStop, (byte)TItorMessageOpCode.EmotorMove }, sent.Select(f => f[4]));
+            }
+        }
+
+        [Fact]
         public void BeforeHandshakeOnlyTheHandshakeGoesOut()
         {
             fw.MoveMotor(ItorMotor.EVTMotor, TMotorDirection.ETowardsEnd);
@@ -44,7 +63,6 @@ namespace iTor11QALibrary.Tests
         public void IncomingDataMessageIsSplitInto64BytePackets()
         {
             List<byte[]> packets = new List<byte[]>();
-            fw.PacketDataRecieved = p => packets.Add(p);
             byte[] message = new byte[4 + 128];
             message[0] = (byte)FwInterface.ProtocalDataType.DATA;
             message[1] = 2;
@@ -53,6 +71,8 @@ namespace iTor11QALibrary.Tests
             message[4 + 63] = 0xAB;
             message[4 + 64] = 0xBB;
 
+            fw.OnMqttDataReceived(message, message.Length);   // no handler yet: dropped
+            fw.PacketDataRecieved = p => packets.Add(p);
             fw.OnMqttDataReceived(message, message.Length);
 
             Assert.Equal(2, packets.Count);

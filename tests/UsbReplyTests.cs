@@ -61,6 +61,23 @@ namespace iTor11QALibrary.Tests
         }
 
         [Fact]
+        public void WithoutALogSubscriberLogPacketsAreDropped()
+        {
+            using (Board board = new Board())
+            {
+                FwInterfaceAsync fw = new FwInterfaceAsync();
+                fw.DataReceived += r => { lock (responses) responses.Add(r); };
+                board.Connect(fw);
+
+                board.Device.SendInputReport(Board.Reply(TItorMessageOpCode.ELogCommand, 0, (byte)TLogDataType.ELogDataTypeStr, (byte)'h', 0));
+                board.Device.SendInputReport(Board.Reply(TItorMessageOpCode.EmotorMove, 4, 5, 2));
+                Board.WaitForCount(responses, 2);
+
+                Assert.Equal(TItorMessageOpCode.EmotorMove, responses[1].Command);
+            }
+        }
+
+        [Fact]
         public void RawSubscriberTakesTheReportsInstead()
         {
             using (Board board = new Board())
@@ -96,7 +113,7 @@ namespace iTor11QALibrary.Tests
         System.Func<byte[], IEnumerable<byte[]>> AnswerDataset(System.Func<byte[], IEnumerable<byte[]>> handshake)
         {
             return frame => frame[1] == (byte)TItorMessageOpCode.EReadExpectedMeasurementDataset
-                ? new[] { DatasetPacket(0, 2, 1, -5), DatasetPacket(1, 2, 9, 300) }
+                ? new[] { new byte[1], DatasetPacket(0, 2, 1, -5), DatasetPacket(1, 2, 9, 300) }   // an empty report first
                 : handshake(frame);
         }
 
