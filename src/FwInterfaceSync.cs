@@ -28,7 +28,7 @@ namespace iTor11QALibrary
         /// <summary>
         /// receivedCmd and receivedRes hold the most recent response, whatever its opcode. The
         /// runCmdSync waits compare against these, so any response that arrives changes what a
-        /// pending wait sees.
+        /// pending wait sees. A wait that matches clears receivedCmd (no opcode is 0).
         /// </summary>
         TItorMessageOpCode receivedCmd;
         RotimaticResponse receivedRes;
@@ -73,11 +73,15 @@ namespace iTor11QALibrary
         }
 
         /// <summary>
-        /// Called on every successful ConnectToRotimatic. Connecting again on the same instance
-        /// adds the handlers a second time, so each event then runs once per connect.
+        /// Called on every successful ConnectToRotimatic. Each handler is removed first, so that
+        /// connecting again on the same instance still runs it once.
         /// </summary>
         private void attachListners()
         {
+            fwInfA.DataReceived -= new FwInterfaceAsync.DataReceivedHandler(fwInfA_DataReceived);
+            fwInfA.DeviceAttached -= new FwInterfaceAsync.DeviceAttachedHandler(fwInfA_DeviceAttached);
+            fwInfA.DeviceRemoved -= new FwInterfaceAsync.DeviceRemovedHandler(fwInfA_DeviceRemoved);
+            fwInfA.LogReceived -= new FwInterfaceAsync.LogReceivedHandler(fwInfA_LogReceived);
             fwInfA.DataReceived += new FwInterfaceAsync.DataReceivedHandler(fwInfA_DataReceived);
             fwInfA.DeviceAttached += new FwInterfaceAsync.DeviceAttachedHandler(fwInfA_DeviceAttached);
             fwInfA.DeviceRemoved += new FwInterfaceAsync.DeviceRemovedHandler(fwInfA_DeviceRemoved);
@@ -87,11 +91,14 @@ namespace iTor11QALibrary
 
         /// <summary>
         /// With no form, the event is raised on the calling thread. With a form, it is marshalled
-        /// to the UI thread through BeginInvoke, which passes the delegate as it is, so it must
-        /// have subscribers.
+        /// to the UI thread through BeginInvoke. With no subscribers the message is dropped.
         /// </summary>
         private void fwInfA_LogReceived(TLogLevel logLevel, String logMessage)
         {
+            if (LogReceived == null)
+            {
+                return;
+            }
             if (uiForm == null)
             {
                 if (LogReceived != null)
@@ -117,7 +124,7 @@ namespace iTor11QALibrary
 
         /// <summary>
         /// A null response keeps the previous opcode and response, so the switch and the save below
-        /// act on the last stored message again.
+        /// act on the last stored message again, unless a wait has taken it.
         /// </summary>
         void fwInfA_DataReceived(RotimaticResponse fwResponse)
         {
@@ -399,9 +406,9 @@ namespace iTor11QALibrary
         }
 
         /// <summary>
-        /// Polls every 1 ms and returns null on timeout, so callers must check for null. If
-        /// receivedCmd already equals the opcode from an earlier response, this returns at once
-        /// with that stored response.
+        /// Polls every 1 ms and returns null on timeout, so callers must check for null. A
+        /// matching response is taken: receivedCmd is cleared, so that the next wait needs a new
+        /// response.
         /// </summary>
         RotimaticResponse runCmdSync(TItorMessageOpCode cmdToWaitFor, int timeOutInMS)
         {
@@ -417,6 +424,7 @@ namespace iTor11QALibrary
                     return null;
                 }
             }
+            receivedCmd = 0;
             return receivedRes;
         }
 
@@ -453,6 +461,7 @@ namespace iTor11QALibrary
                     return null;
                 }
             }
+            receivedCmd = 0;
             return receivedRes;
         }
 
@@ -473,6 +482,7 @@ namespace iTor11QALibrary
                     return null;
                 }
             }
+            receivedCmd = 0;
             return receivedRes;
         }
 
@@ -493,6 +503,7 @@ namespace iTor11QALibrary
                     return null;
                 }
             }
+            receivedCmd = 0;
             return receivedRes;
         }
 
@@ -580,9 +591,9 @@ namespace iTor11QALibrary
                     break;
             }
 
-            // The first read must return; on timeout runCmdSync returns null and getIntValue
-            // throws NullReferenceException.
-            if (runCmdSync(fwInfA.ReadGlobalSetting(sysCalKey), (byte)sysCalKey).getIntValue(NKey.gblSettingVal)!=0)
+            // An unanswered first read counts as not calibrated.
+            RotimaticResponse sysCal = runCmdSync(fwInfA.ReadGlobalSetting(sysCalKey), (byte)sysCalKey);
+            if (sysCal != null && sysCal.getIntValue(NKey.gblSettingVal)!=0)
             {
                 Console.WriteLine("True");
             }
@@ -925,6 +936,13 @@ namespace iTor11QALibrary
         public void DisconnectFromRotimatic()
         {
             fwInfA.Disconnect();
+            if (bw != null)
+            {
+                bw.Close();
+                bw = null;
+                fileStreamWrite = null;
+                MotorDataFileName = null;
+            }
         }
 
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -31,6 +32,10 @@ namespace iTor11QALibrary.Tests
                         return new[] { Board.Reply(TItorMessageOpCode.ELoggingEnDisCom, 0, frame[2]) };
                     case TItorMessageOpCode.EGetTempInfo:
                         return new[] { Board.Reply(TItorMessageOpCode.EGetTempInfo) };
+                    case TItorMessageOpCode.EGlobalSettingRead:
+                        // Only the VT count limit is answered.
+                        return frame[2] == (byte)TGlobalSettingKey.EGSK_VTUppercountLimit
+                            ? new[] { Board.Reply(TItorMessageOpCode.EGlobalSettingRead, frame[2]) } : new byte[0][];
                 }
                 return new byte[0][];
             };
@@ -73,6 +78,27 @@ namespace iTor11QALibrary.Tests
 
             Assert.Null(sync.MoveMotor(ItorMotor.EKickerMotor, TMotorDirection.ETowardsHome, 300));
             Assert.True((DateTime.Now - start).TotalMilliseconds >= 300);
+            // The calibration flag read times out; the count limit is still read.
+            Assert.Equal((byte)TGlobalSettingKey.EGSK_VTUppercountLimit, sync.GetCalVal(ItorMotor.EVTMotor).getRawDataByte(1));
+            // A repeated request waits for a reply of its own.
+            Assert.NotNull(sync.RequestMotorLogs(1));
+            board.Answer = frame => new byte[0][];
+            Assert.Null(sync.RequestMotorLogs(1));
+        }
+
+        [Fact]
+        public void AfterReconnectingEachLogMessageIsHandedOnOnce()
+        {
+            List<string> logs = new List<string>();
+            sync.LogReceived += (level, text) => { lock (logs) logs.Add(text); };
+            sync.ConnectToRotimatic();
+            sync.DisconnectFromRotimatic();
+            sync.ConnectToRotimatic();
+
+            board.Device.SendInputReport(Board.Reply(TItorMessageOpCode.ELogCommand, 0, (byte)TLogDataType.ELogDataTypeStr, (byte)'h', (byte)'i', 0));
+            sync.RequestTempInfo();   // replies come in order: the log is handled
+
+            Assert.Equal(new[] { "hi" }, logs);
         }
 
         static byte[] MotorDataPacket(TItorMessageOpCode opCode, byte marker)
