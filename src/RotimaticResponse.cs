@@ -194,6 +194,8 @@ namespace iTor11QALibrary
                     return getInt16Value(pmi.Key).ToString();
                 case NType.EUINT:
                     return getUIntValue(pmi.Key).ToString();
+                case NType.EUINT16:
+                    return getUInt16Value(pmi.Key).ToString();
                 case NType.ECHRARR:
                     return getString(pmi.Key);
                 default:
