@@ -29,7 +29,15 @@ namespace iTor11QALibrary
 
             foreach (string to in numbers)
             {
-                retStatus &= sendSMSNotification(to.Trim(), smsMsg);
+                try
+                {
+                    retStatus &= sendSMSNotification(to.Trim(), smsMsg);
+                }
+                catch (WebException)
+                {
+                    // This number failed; the others are still sent.
+                    retStatus = false;
+                }
             }
 
             return retStatus;
@@ -45,7 +53,7 @@ namespace iTor11QALibrary
             // The first address is the primary recipient, and the loop below adds the rest.
             MailAddress to = new MailAddress(ids[0].Trim()); // Always list 1st email address
 
-            // Send failures are swallowed, so this method always returns true.
+            // A send failure returns false.
             try
             {
                 //Configure the client:
@@ -76,6 +84,7 @@ namespace iTor11QALibrary
             }
             catch
             {
+                return false;
             }
 
             return true;
@@ -114,7 +123,7 @@ namespace iTor11QALibrary
 
                 HttpWebResponse response;
                 // A non-success HTTP status makes GetResponse throw. That exception is not caught
-                // here and reaches NotifyUsersOfFailureViaSMS.
+                // here; NotifyUsersOfFailureViaSMS counts it as a failed send.
                 response = (HttpWebResponse)req.GetResponse();
 
 

@@ -1,5 +1,6 @@
 // Stand-in for the SMS service that NotificationHelper posts to, which is not reachable here: a
-// loopback HttpListener that records each posted message and answers 201. Registered with
+// loopback HttpListener that records each posted message and answers 201, or 400 for a number on
+// its Refused list, as the service answers a number it cannot send to. Registered with
 // WebRequest.RegisterPrefix for the service's address, it sends each request to the listener.
 using System;
 using System.Collections.Generic;
@@ -23,6 +24,7 @@ namespace StandIns
         private readonly string address;
 
         public readonly List<SmsMessage> Messages = new List<SmsMessage>();
+        public readonly List<string> Refused = new List<string>();
 
         public SmsService()
         {
@@ -68,7 +70,7 @@ namespace StandIns
             {
                 Messages.Add(new SmsMessage { To = fields["To"], Body = fields["Body"], Authorization = context.Request.Headers["Authorization"] });
             }
-            context.Response.StatusCode = 201;
+            context.Response.StatusCode = Refused.Contains(fields["To"]) ? 400 : 201;
             context.Response.Close();
         }
 
