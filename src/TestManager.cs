@@ -444,8 +444,8 @@ namespace iTor11QALibrary
 
         /// <summary>
         /// The expected table has two columns (min and max) for each actual column after column 0,
-        /// matched row for row. Any exception ends the output early and returns what was built so
-        /// far, with no error reported.
+        /// matched row for row. Any exception, such as a cell that is not a number or a missing
+        /// expected row, fails the case and returns the measurements completed before it.
         /// </summary>
         private string getXmlDataFromDataTable(DataTable actualValues, DataTable expectedValues, out bool caseResult)
         {
@@ -454,6 +454,7 @@ namespace iTor11QALibrary
             caseResult = true;   // We assume the defaut case to be true and change it if a measurement is out of range.
 
             StringBuilder sbCycleMeasurements = new StringBuilder();
+            int completedLength = 0;
 
             try
             {
@@ -509,9 +510,14 @@ namespace iTor11QALibrary
                         sbCycleMeasurements.Append(Environment.NewLine);
                     }
                     sbCycleMeasurements.AppendLine("</Measurement>");
+                    completedLength = sbCycleMeasurements.Length;
                 }
             }
-            catch { }
+            catch
+            {
+                caseResult = false;
+                sbCycleMeasurements.Length = completedLength;
+            }
             return sbCycleMeasurements.ToString();
         }
 

@@ -142,19 +142,22 @@ namespace iTor11QALibrary.Tests
             manager.LogCycleTestData("ZM21234US00X1", Expected(100, 200), Actual(150), null, null);
             manager.LogCycleTestData("ZM21234US00X1", Expected(100, 200), Actual(201),
                 Temperatures(new object[] { "Press_Top", 13, "120 'C", "160 'C", "150", "200" }), null);
+            DataTable unread = Actual(150);
+            unread.Rows[0][3] = "";
+            manager.LogCycleTestData("ZM21234US00X1", Expected(100, 200), unread, null, null);
 
             XmlDocument log = new XmlDocument();
             log.Load(manager.GetLogfileName("ZM21234US00X1"));
             Assert.Equal("RATSReport", log.DocumentElement.Name);
             Assert.Equal("EVTMotorReliTest", log.SelectSingleNode("/RATSReport/RATSTestRun/TestCase").InnerText);
             XmlNodeList cycles = log.SelectNodes("/RATSReport/CycleData");
-            Assert.Equal(new[] { "pass", "fail" }, cycles.Cast<XmlNode>().Select(c => c.Attributes["result"].Value));
+            Assert.Equal(new[] { "pass", "fail", "fail" }, cycles.Cast<XmlNode>().Select(c => c.Attributes["result"].Value));
             Assert.Equal("2", cycles[1].Attributes["completed"].Value);
             Assert.Equal("fail", cycles[1].SelectSingleNode("iTorMeasurements/Measurement/peakCurr").Attributes["result"].Value);
             Assert.Null(cycles[1].SelectSingleNode("iTorMeasurements/Measurement/avgCurr").Attributes["result"]);
             Assert.Equal("fail", cycles[1].SelectSingleNode("TemperatureMeasurements/Press_Top").Attributes["result"].Value);
             Assert.Equal(1, manager.PassCount);
-            Assert.Equal(1, manager.FailCount);
+            Assert.Equal(2, manager.FailCount);
             Assert.True(manager.IsTestRunning());
             Assert.Empty(sms.Messages);
         }
@@ -175,6 +178,21 @@ namespace iTor11QALibrary.Tests
             Assert.Equal(new[] { "+6500000001", "+6500000002", "+6500000003" }, sms.Messages.Select(m => m.To));
             Assert.Equal("RATS Aborted on ZM21234US00X1 after 1 cycles because of temp limit breach!", sms.Messages[0].Body);
             Assert.StartsWith("Basic ", sms.Messages[0].Authorization);
+        }
+
+        [Fact]
+        public void RefusedNumberFailsTheSmsButTheOthersAreSent()
+        {
+            sms.Refused.Add("+6500000002");
+            try
+            {
+                Assert.False(NotificationHelper.NotifyUsersOfFailureViaSMS("RATS Aborted"));
+            }
+            finally
+            {
+                sms.Refused.Clear();
+            }
+            Assert.Equal(new[] { "+6500000001", "+6500000002", "+6500000003" }, sms.Messages.Select(m => m.To));
         }
     }
 }
