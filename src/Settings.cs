@@ -175,14 +175,12 @@ namespace iTor11QALibrary
         }
 
         /// <summary>
-        /// This searches SettingsDictionary for "itorBVTCase" keys, and such keys appear there only
-        /// if they were read from settings.ini. A key whose suffix is not a number makes
-        /// Convert.ToInt32 throw.
+        /// Lists each BVT case's mapping in adamMap, the one GetAdamDevAddrAndChn reads.
         /// </summary>
         public List<string> GetAllAdamMappings()
         {
             List<string> items = new List<string>();
-            foreach (var kvp in SettingsDictionary)
+            foreach (var kvp in adamMap)
             {
                 string val = "";
                 if (kvp.Key.Contains("itorBVTCase"))

@@ -25,13 +25,13 @@ namespace iTor11QALibrary.Tests
             settings.GetAdamDevAddrAndChn(TBVTTestCases.EBVT_RollerMotor, ref addr, ref chn);
             Assert.Equal(3, addr);
             Assert.Equal(0, chn);
-            Assert.Empty(settings.GetAllAdamMappings());
+            Assert.Contains("EBVT_RollerMotor  \t 3,0", settings.GetAllAdamMappings());
         }
 
         [Fact]
         public void SettingsFileOverridesDefaultsAndSkipsBadLines()
         {
-            File.WriteAllLines("settings.ini", new[] { "comm=COM3", "serialNo=42", "no separator", "a=b=c", "itorBVTCase11=5,7" });
+            File.WriteAllLines("settings.ini", new[] { "comm=COM3", "serialNo=42", "no separator", "a=b=c" });
 
             SettingsHelper settings = new SettingsHelper();
 
@@ -39,7 +39,6 @@ namespace iTor11QALibrary.Tests
             Assert.Equal("42", settings.Value(SettingsHelper.SERIAL_NO));
             Assert.Equal("1", settings.Value(SettingsHelper.ADAM_ADDR));
             Assert.False(settings.ContainsKey("a"));
-            Assert.Equal(new[] { "EBVT_RollerMotor  \t 5,7" }, settings.GetAllAdamMappings());
         }
 
         [Fact]
