@@ -274,10 +274,10 @@ namespace iTor11QALibrary
                 usbdriver.Initialize("USB::0x05E6::0x2200::9050002::INSTR", false, false, "");
                 if (usbdriver.Initialized)
                 {
-                    // Resetting after setting the control mode may undo that mode, and the output
-                    // is disabled before any levels are applied.
-                    usbdriver.System.ControlMode = Keithley2200ControlModeEnum.Keithley2200CtrlModeConstantVoltageConstantCurrentPriority;
+                    // The reset comes before the control mode, so it does not undo it, and the
+                    // output is disabled before any levels are applied.
                     usbdriver.Utility.Reset();
+                    usbdriver.System.ControlMode = Keithley2200ControlModeEnum.Keithley2200CtrlModeConstantVoltageConstantCurrentPriority;
                     usbdriver.Outputs["OutputChannel1"].Enabled = false;
                 }
             }
@@ -345,8 +345,7 @@ namespace iTor11QALibrary
 
         public bool ApplyConstantForce(float forceValue)
         {
-            // Accepts only values from 1000 to 7000, and passes the value straight through as the
-            // current limit.
+            // Accepts only values from 1000 to 7000 mA, and sets the current limit in amps.
             if (forceValue > 7000 || forceValue < 1000)
             {
                 return false;
@@ -357,7 +356,7 @@ namespace iTor11QALibrary
             }
             myDriver.Outputs["OutputChannel1"].VoltageLevel = maxVoltage;
             float mA = forceValue;
-            myDriver.Outputs["OutputChannel1"].CurrentLimit = mA;
+            myDriver.Outputs["OutputChannel1"].CurrentLimit = mA / 1000;
             myDriver.Outputs["OutputChannel1"].Enabled = true;
             return true;
         }
@@ -486,8 +485,9 @@ namespace iTor11QALibrary
                         }
                         case TCalibrationState.eCalibrationError:
                             {
-                                // On this path the PPS and NI are not disconnected, unlike the
-                                // error path inside the callback.
+                                // The supply is released here; a failed NI task was already
+                                // disposed by niHandleExceptions.
+                                disconnectFromPPS();
                                 this.errorCallback(CalibrationErrors);
                                 CalibrationErrors = TCalibrationErrors.eNoError;
                                 CalibrationState = TCalibrationState.eStart;
@@ -711,7 +711,14 @@ namespace iTor11QALibrary
             }
             catch (DaqException exception)
             {
+                // A failed read ends the calibration: the motor and supply are turned off, the
+                // error is reported and the calibrator is idle again.
+                kneaderStopMethod();
+                disconnectFromPPS();
                 this.niHandleExceptions(exception);
+                CalibrationErrors = TCalibrationErrors.eNIError;
+                this.errorCallback(CalibrationErrors);
+                CalibrationState = TCalibrationState.eStart;
             }
         }
     }

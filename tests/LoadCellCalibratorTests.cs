@@ -158,7 +158,7 @@ namespace iTor11QALibrary.Tests
             Assert.False(calibrator.ApplyConstantForce(7001));
             Assert.False(output.Enabled);
             Assert.True(calibrator.ApplyConstantForce(3000));
-            Assert.Equal(3000, output.CurrentLimit);
+            Assert.Equal(3, output.CurrentLimit, 6);   // 3000 mA
             Assert.Equal(20, output.VoltageLevel);
             Assert.True(output.Enabled);
         }
