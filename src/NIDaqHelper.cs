@@ -75,9 +75,8 @@ namespace iTor11QALibrary
             }
             catch
             {
-                // Any DAQmx failure returns 0 V. A caller cannot tell this apart from a real zero
-                // reading.
-                return 0;
+                // Any DAQmx failure returns NaN, which no real reading gives.
+                return double.NaN;
             }
 
             return value/cnt;

@@ -27,13 +27,13 @@ namespace iTor11QALibrary.Tests
         }
 
         [Fact]
-        public void MissingDeviceGivesFalseAndZero()
+        public void MissingDeviceGivesFalseAndNoReading()
         {
             DaqSystem.Local.SetInputValue("Dev9/ai0", 2.0);
 
             Assert.DoesNotContain("Dev9", NIDaqHelper.GetListOfInstalledDaqDevices());
             Assert.False(NIDaqHelper.SetPinHigh("Dev9/port0/line1"));
-            Assert.Equal(0, NIDaqHelper.ReadVoltageSampleOnPin_RefSingleEnded("Dev9/ai0"));
+            Assert.Equal(double.NaN, NIDaqHelper.ReadVoltageSampleOnPin_RefSingleEnded("Dev9/ai0"));
         }
     }
 }
